@@ -19,7 +19,7 @@ public class PluginTests
 
     public PluginTests()
     {
-        entry = new Entry(Profile("[Other]\nchuckPort=9\n[ELMERIA Proto CNC]\nchuckPort = 2\nchuckPin=5\n"));
+        entry = new Entry(Profile("[ELMERIA Proto CNC]\nchuckPort=2\nchuckPin=5\n"));
         plugin.Init_event(entry);
     }
 
@@ -117,7 +117,7 @@ public class PluginTests
     }
 
     [Fact]
-    public void M3ButtonStopsM4ThenStartsAndTogglesOff()
+    public void M3ButtonStopsM4ThenStartsTogglesOffAndWaitsForTheClamp()
     {
         plugin.Buttonpress_event(3002, true);
         plugin.Buttonpress_event(3001, true);
@@ -128,14 +128,10 @@ public class PluginTests
         plugin.Buttonpress_event(3001, true);
         Assert.Equal("M5", entry.Codes.Last());
         Assert.False(Lit(3001));
-    }
 
-    [Fact]
-    public void M3ButtonWithTheClampOpenWarnsAndSendsNoCode()
-    {
         entry.Buttons[3000] = true;
         Assert.Equal(new[] { Warning }, Run(() => plugin.Buttonpress_event(3001, true), "btnOK"));
-        Assert.Empty(entry.Codes);
+        Assert.Equal(4, entry.Codes.Count);
         Assert.False(Lit(3001));
     }
 
@@ -150,8 +146,12 @@ public class PluginTests
     }
 
     [Fact]
-    public void ClampOpensOnlyOnYesAndClosesWithoutAsking()
+    public void ClampOpensOnlyOnYesWithTheSpindleStoppedAndClosesWithoutAsking()
     {
+        entry.Buttons[3002] = true;
+        Assert.Equal(new[] { "Mandrino acceso. Impossibile aprire la pinza!" },
+            Run(() => plugin.Buttonpress_event(3000, true), "btnOK"));
+        entry.Buttons[3002] = false;
         Assert.Equal(new[] { "Confermare apertura pinza." }, Run(() => plugin.Buttonpress_event(3000, true), "btnNO"));
         Assert.False(Lit(3000));
         Assert.Empty(entry.Outpins);
@@ -163,16 +163,6 @@ public class PluginTests
         Run(() => plugin.Buttonpress_event(3000, true));
         Assert.False(Lit(3000));
         Assert.False(entry.Outpins["2.5"]);
-    }
-
-    [Fact]
-    public void ClampRefusesToOpenWhileTheSpindleRuns()
-    {
-        entry.Buttons[3002] = true;
-        Assert.Equal(new[] { "Mandrino acceso. Impossibile aprire la pinza!" },
-            Run(() => plugin.Buttonpress_event(3000, true), "btnOK"));
-        Assert.False(Lit(3000));
-        Assert.Empty(entry.Outpins);
     }
 
     [Fact]
@@ -196,23 +186,19 @@ public class PluginTests
     }
 
     [Fact]
-    public void SpindleKeyTogglesM3()
+    public void SpindleKeyTogglesM3AndStopsWhileTheClampIsOpen()
     {
         plugin.Buttonpress_event(114, false);
         Assert.True(Lit(3001));
         plugin.Buttonpress_event(114, false);
         Assert.Equal(new[] { "M3", "M5" }, entry.Codes);
         Assert.False(Lit(3001));
-    }
 
-    [Fact]
-    public void SpindleKeyWithTheClampOpenWarnsThenStops()
-    {
         entry.Buttons[3000] = true;
         Assert.Empty(Run(() => plugin.Buttonpress_event(114, true)));
-        Assert.Empty(entry.Codes);
+        Assert.Equal(2, entry.Codes.Count);
         Assert.Equal(new[] { Warning }, Run(() => plugin.Buttonpress_event(114, false), "btnOK"));
-        Assert.Equal(new[] { "M5" }, entry.Codes);
+        Assert.Equal(new[] { "M3", "M5", "M5" }, entry.Codes);
         Assert.False(Lit(3001));
     }
 

@@ -58,6 +58,7 @@ namespace Host
                     + " | fields: " + string.Join(" ", entry.Fields.OrderBy(field => field.Key).Select(field => field.Key + "=" + field.Value)));
             }
             plugin.Shutdown_event();
+            Environment.Exit(0); // ends a tool check still waiting on its own thread
         }
 
         static string Lit<T>(ConcurrentDictionary<T, bool> states)
