@@ -48,7 +48,7 @@ namespace Plugins
             btnOK.Visible = ok;
           
             textBoxDro.Visible = text_box;
-            textBoxStatus.AppendText(" \n");
+            textBoxStatus.AppendText(" \r\n");
             textBoxStatus.AppendText(mytext);
         }
       

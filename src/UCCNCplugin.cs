@@ -126,8 +126,8 @@ namespace Plugins
 
       
 
-            // Non-string messages return "error". "start" returns the entry box of the most
-            // recently created dialog. Any other string is returned unchanged.
+            // Non-string messages return "error". "start" returns the entry box of the latest
+            // handler dialog or accepted tool entry, "" before any. Other strings come back unchanged.
             if (Message is string)
             {
                 rstr = Message as string;
@@ -135,7 +135,7 @@ namespace Plugins
                 if (rstr == "start")
                 {
                   
-                    rstr = myform.dro;
+                    rstr = myform?.dro ?? "";
                 }
 
              
@@ -629,6 +629,11 @@ namespace Plugins
         /// </summary>
         public void CheckTool()
         {
+            // Locals, not the shared fields: this runs on its own thread, beside the handlers'
+            // dialogs and any other check.
+            PluginForm myform;
+            DialogResult dr;
+            string StrTool;
 
             if (firstReset)
             {
@@ -670,7 +675,7 @@ namespace Plugins
                         if (dr == DialogResult.OK)
                         {
                             string s = myform.dro;
-
+                            this.myform = myform; // read by M500 through Informplugin "start"
 
                             UC.Code("M500");
                             myform.Close();
@@ -732,7 +737,7 @@ namespace Plugins
                         if (dr == DialogResult.OK)
                         {
                             string p = myform.dro;
-
+                            this.myform = myform; // read by M500 through Informplugin "start"
 
                             UC.Code("M500");
                             myform.Close();

@@ -30,8 +30,7 @@ public class PluginTests
         return path;
     }
 
-    // Raises a host event on a thread of its own and answers each dialog that opens, in order: an
-    // answer names the button to click, or "Close"; "btnOK:12" types 12 into the entry box first.
+    // Raises a host event on a thread of its own and answers each dialog that opens, in order.
     // Returns the dialogs' texts, and fails when the event does not end or a dialog is left over.
     static List<string> Run(Action hostEvent, params string[] answers)
     {
@@ -39,27 +38,33 @@ public class PluginTests
         thread.Start();
         var texts = new List<string>();
         foreach (string answer in answers)
-        {
-            Form form = NextDialog(10000);
-            Assert.NotNull(form);
-            string[] parts = answer.Split(':');
-            form.Invoke((Action)(() =>
-            {
-                texts.Add(form is PluginForm ? form.Controls["textBoxStatus"].Text.Trim() : form.GetType().Name);
-                if (parts.Length > 1)
-                    form.Controls["textBoxDro"].Text = parts[1];
-                if (parts[0] == "Close")
-                    form.Close();
-                else
-                    ((Button)form.Controls[parts[0]]).PerformClick();
-            }));
-        }
+            texts.Add(Answer(NextDialog(10000), answer));
         Assert.True(thread.Join(10000), "the event did not end");
         Form extra = NextDialog(300);
         if (extra != null)
             extra.Invoke((Action)extra.Close);
         Assert.Null(extra);
         return texts;
+    }
+
+    // An answer names the button to click, or "Close"; "btnOK:12" types 12 into the entry box
+    // first. Returns the dialog's text.
+    static string Answer(Form form, string answer)
+    {
+        Assert.NotNull(form);
+        string text = null;
+        string[] parts = answer.Split(':');
+        form.Invoke((Action)(() =>
+        {
+            text = form is PluginForm ? form.Controls["textBoxStatus"].Text.Trim() : form.GetType().Name;
+            if (parts.Length > 1)
+                form.Controls["textBoxDro"].Text = parts[1];
+            if (parts[0] == "Close")
+                form.Close();
+            else
+                ((Button)form.Controls[parts[0]]).PerformClick();
+        }));
+        return text;
     }
 
     static Form NextDialog(int milliseconds)
@@ -245,8 +250,13 @@ public class PluginTests
         entry.Checkboxes[78] = true;
         entry.LEDs[25] = true;
         Assert.Empty(Run(() => plugin.Buttonpress_event(144, true)));
-        Assert.Equal(new[] { "Confermi utensile in mandrino ?  : 5", "Modifica il valore : 5", "Modifica il valore : 5" },
-            Run(() => entry.LEDs[25] = false, "btnNO", "btnYES", "btnOK:12"));
+        entry.LEDs[25] = false;
+        Assert.Equal("Confermi utensile in mandrino ?  : 5", Answer(NextDialog(10000), "btnNO"));
+        Assert.Equal("Modifica il valore : 5", Answer(NextDialog(10000), "btnYES"));
+        // The air warning comes while the new tool is typed: M500 still reads the entry box.
+        Form entryDialog = NextDialog(10000);
+        Assert.Single(Run(() => plugin.Buttonpress_event(128, true), "btnOK"));
+        Assert.Equal("Modifica il valore : 5", Answer(entryDialog, "btnOK:12"));
         Assert.True(SpinWait.SpinUntil(() => entry.Codes.Contains("M500"), 5000));
         Assert.Equal("12", plugin.Informplugin_event("start"));
     }
@@ -254,6 +264,7 @@ public class PluginTests
     [Fact]
     public void InformReturnsStringsAndRefusesOtherMessages()
     {
+        Assert.Equal("", plugin.Informplugin_event("start"));
         Assert.Equal("G0 X1", plugin.Informplugin_event("G0 X1"));
         Assert.Equal("error", plugin.Informplugin_event(42));
     }
