@@ -674,7 +674,6 @@ namespace Plugins
                         dr = myform.ShowDialog();
                         if (dr == DialogResult.OK)
                         {
-                            string s = myform.dro;
                             this.myform = myform; // read by M500 through Informplugin "start"
 
                             UC.Code("M500");
@@ -736,7 +735,6 @@ namespace Plugins
                         dr = myform.ShowDialog();
                         if (dr == DialogResult.OK)
                         {
-                            string p = myform.dro;
                             this.myform = myform; // read by M500 through Informplugin "start"
 
                             UC.Code("M500");
